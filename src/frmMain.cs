@@ -110,6 +110,9 @@ namespace ZaltaRio.IRCil.Gui
 		public frmMain(string room)
 		{
 			InitializeComponent();
+			// Set before the handle exists: under Mono, changing it in Load recreates the handle
+			// and leaves the form without one, so Invoke fails.
+			this.ShowInTaskbar = false;
 			RegisterToEvents();
 			this.mCurrentRoomName = room;
 			ChatManager.Instance.ListChannels();
@@ -534,6 +537,10 @@ namespace ZaltaRio.IRCil.Gui
 		/// </summary>
 		private void frmMain_Load(object sender, EventArgs e)
 		{
+			// Mono raises Load again each time the handle is recreated (ShowInTaskbar changes):
+			// the window is set up once.
+			if (sOpenForms.Contains(this))
+				return;
 			// Every main window registers itself so that closing it can tell whether it was the
 			// last one.
 			sOpenForms.Add(this);

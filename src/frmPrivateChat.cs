@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Sharkbite.Irc;
 using ZaltaRio.IRCil.Engine;
 using ZaltaRio.IRCil.Engine.Win32;
+using Win32 = ZaltaRio.IRCil.Engine.Win32;
 #endregion
 
 namespace ZaltaRio.IRCil.Gui
@@ -358,7 +359,7 @@ namespace ZaltaRio.IRCil.Gui
 		private void richTextPrivate_TextChanged(object sender, System.EventArgs e)
 		{
 			int iMin = 0, iMax = 0;
-			Win32Api.GetScrollRange(richTextPrivate.Handle, 1, ref iMin, ref iMax);  
+			Win32Api.GetScrollRange(richTextPrivate.Handle, 1, out iMin, out iMax);  
 			Win32Api.SendMessage(richTextPrivate.Handle, 1246, 0, new POINT(0,iMax-richTextPrivate.Height));
 		}
 
