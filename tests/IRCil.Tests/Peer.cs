@@ -66,6 +66,9 @@ namespace IRCil.Tests
 			catch (IOException)
 			{
 			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}
 
 		public void Dispose()
