@@ -133,7 +133,7 @@ namespace ZaltaRio.IRCil.Gui
 		private void btnOk_Click(object sender, System.EventArgs e)
 		{
 			int port;
-			if (this.txtServer.Text.Trim().Length < 1 || this.txtNick.Text.Trim().Length < 1 || !int.TryParse(this.txtPort.Text, out port))
+			if (this.txtServer.Text.Trim().Length < 1 || this.txtNick.Text.Trim().Length < 1 || !int.TryParse(this.txtPort.Text, out port) || port < 1 || port > 65535)
 			{
 				MessageBox.Show(this, "יש להזין שרת, פורט (מספר) וכינוי", "שים/י לב", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;

@@ -975,6 +975,9 @@ namespace ZaltaRio.IRCil.Gui
 			// A result other than OK, including closing the dialog, makes Main exit without
 			// connecting.
 			DialogResult loginDialogResult = loginForm.ShowDialog();
+			// A dialog is not disposed by closing: disposing it here detaches the message boxes it
+			// owned before the garbage collector finalizes them.
+			loginForm.Dispose();
 			if(loginDialogResult == DialogResult.OK)
 			{
 				int connectionTryCounter = 0;
