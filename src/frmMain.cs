@@ -131,6 +131,9 @@ namespace ZaltaRio.IRCil.Gui
 				{
 					components.Dispose();
 				}
+				// Closing the window and NickErrorHandler's Dispose both come here: a window that
+				// is gone gets no more events.
+				UnRegisterToEvents();
 			}
 			base.Dispose( disposing );
 		}
@@ -647,9 +650,13 @@ namespace ZaltaRio.IRCil.Gui
 			sOpenForms.Remove(this);
 			// Shows the login flow again and then disposes this window. It has already been
 			// removed from sOpenForms, so its later Closed handling does not count it as the last
-			// open window.
+			// open window. A cancelled login with no room window left ends the program.
 			Invoke(new LoginChat(LoginChatHandler));
 			Dispose();
+			if (sOpenForms.Count < 1)
+			{
+				EndApplicationCleanUp();
+			}
 		}
 
 		/// <summary>
@@ -935,6 +942,28 @@ namespace ZaltaRio.IRCil.Gui
 			ChatManager.Instance.IRCEvents.OnNickError +=new Sharkbite.Irc.NickErrorEventHandler(this.NickErrorHandler);
 			ChatManager.Instance.IRCEvents.OnError +=new Sharkbite.Irc.ErrorMessageEventHandler(this.ErrorHandler);
 		}
+
+		/// <summary>
+		/// Drops the form's handlers from the irc events.
+		/// </summary>
+		private void UnRegisterToEvents()
+		{
+			ChatManager.Instance.IRCEvents.OnList -= new Sharkbite.Irc.ListEventHandler(this.ListHandler);
+			ChatManager.Instance.IRCEvents.OnNames -= new Sharkbite.Irc.NamesEventHandler(this.NamesHandler);
+			ChatManager.Instance.IRCEvents.OnJoin -= new Sharkbite.Irc.JoinEventHandler(this.JoinHandler);
+			ChatManager.Instance.IRCEvents.OnPart -= new Sharkbite.Irc.PartEventHandler(this.PartHandler);
+			ChatManager.Instance.IRCEvents.OnTopic -= new Sharkbite.Irc.TopicEventHandler(this.TopicHandler);
+			ChatManager.Instance.IRCEvents.OnWhois -= new Sharkbite.Irc.WhoisEventHandler(this.WhoisHandler);
+			ChatManager.Instance.IRCEvents.OnPublic -= new Sharkbite.Irc.PublicMessageEventHandler(this.PublicHandler);
+			ChatManager.Instance.IRCEvents.OnPublicNotice -= new Sharkbite.Irc.PublicNoticeEventHandler(this.PublicHandler);
+			ChatManager.Instance.IRCEvents.OnPrivate -= new Sharkbite.Irc.PrivateMessageEventHandler(this.PrivateHandler);
+			ChatManager.Instance.IRCEvents.OnPrivateNotice -= new Sharkbite.Irc.PrivateNoticeEventHandler(this.PrivateHandler);
+			ChatManager.Instance.IRCEvents.OnNick -= new Sharkbite.Irc.NickEventHandler(this.NickChangedHandler);
+			ChatManager.Instance.IRCEvents.OnQuit -= new Sharkbite.Irc.QuitEventHandler(this.QuitHandler);
+			ChatManager.Instance.IRCEvents.OnIson -= new Sharkbite.Irc.IsonEventHandler(this.IsOnHandler);
+			ChatManager.Instance.IRCEvents.OnNickError -= new Sharkbite.Irc.NickErrorEventHandler(this.NickErrorHandler);
+			ChatManager.Instance.IRCEvents.OnError -= new Sharkbite.Irc.ErrorMessageEventHandler(this.ErrorHandler);
+		}
 		
 		/// <summary>
 		/// Method for the delegate OpenNewPrivateFormFromMainThread.
@@ -1004,6 +1033,7 @@ namespace ZaltaRio.IRCil.Gui
 			}
 			else // form was cancelled or closed by the user.
 			{
+				waitForm.Close();
 				return false;
 			}
 		}

@@ -30,8 +30,9 @@ namespace Sharkbite.Irc
 		private WhoisInfo mWhois;
 
 		/// <summary>
-		/// Raises the event for one line, on the reader thread. The handlers are taken as they
-		/// stand now and run through the context (the UI thread's) when there is one.
+		/// Raises the event for one line, on the reader thread, or through the context (the UI
+		/// thread's) when there is one. The handlers are taken as they stand when they run there,
+		/// so a handler dropped meanwhile is not called.
 		/// </summary>
 		internal void Dispatch(SynchronizationContext context, string prefix, string command, List<string> args)
 		{
@@ -40,16 +41,16 @@ namespace Sharkbite.Irc
 			switch (command)
 			{
 				case "322":
-					Raise(context, OnList, args[1], int.Parse(args[2]), Arg(args, 3), false);
+					Raise(context, () => OnList, args[1], int.Parse(args[2]), Arg(args, 3), false);
 					break;
 				case "323":
-					Raise(context, OnList, "", 0, "", true);
+					Raise(context, () => OnList, "", 0, "", true);
 					break;
 				case "353":
-					Raise(context, OnNames, args[2], Arg(args, 3).Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries), false);
+					Raise(context, () => OnNames, args[2], Arg(args, 3).Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries), false);
 					break;
 				case "366":
-					Raise(context, OnNames, args[1], new string[0], true);
+					Raise(context, () => OnNames, args[1], new string[0], true);
 					break;
 				case "311":
 					mWhois = new WhoisInfo();
@@ -73,46 +74,46 @@ namespace Sharkbite.Irc
 					break;
 				case "318":
 					if (mWhois != null)
-						Raise(context, OnWhois, mWhois);
+						Raise(context, () => OnWhois, mWhois);
 					mWhois = null;
 					break;
 				case "303":
-					Raise(context, OnIson, Arg(args, 1).Trim());
+					Raise(context, () => OnIson, Arg(args, 1).Trim());
 					break;
 				case "432":
 				case "433":
-					Raise(context, OnNickError, args[1], Arg(args, 2));
+					Raise(context, () => OnNickError, args[1], Arg(args, 2));
 					break;
 				case "JOIN":
-					Raise(context, OnJoin, user, args[0]);
+					Raise(context, () => OnJoin, user, args[0]);
 					break;
 				case "PART":
-					Raise(context, OnPart, user, args[0], Arg(args, 1));
+					Raise(context, () => OnPart, user, args[0], Arg(args, 1));
 					break;
 				case "QUIT":
-					Raise(context, OnQuit, user, Arg(args, 0));
+					Raise(context, () => OnQuit, user, Arg(args, 0));
 					break;
 				case "NICK":
-					Raise(context, OnNick, user, args[0]);
+					Raise(context, () => OnNick, user, args[0]);
 					break;
 				case "TOPIC":
-					Raise(context, OnTopic, user, args[0], Arg(args, 1));
+					Raise(context, () => OnTopic, user, args[0], Arg(args, 1));
 					break;
 				case "PRIVMSG":
 					if (IsChannel(args[0]))
-						Raise(context, OnPublic, user, args[0], args[1]);
+						Raise(context, () => OnPublic, user, args[0], args[1]);
 					else
-						Raise(context, OnPrivate, user, args[1]);
+						Raise(context, () => OnPrivate, user, args[1]);
 					break;
 				case "NOTICE":
 					if (IsChannel(args[0]))
-						Raise(context, OnPublicNotice, user, args[0], args[1]);
+						Raise(context, () => OnPublicNotice, user, args[0], args[1]);
 					else
-						Raise(context, OnPrivateNotice, user, args[1]);
+						Raise(context, () => OnPrivateNotice, user, args[1]);
 					break;
 				default:
 					if (int.TryParse(command, out code) && code >= 400 && code < 600)
-						Raise(context, OnError, code, string.Join(" ", args.GetRange(1, args.Count - 1).ToArray()));
+						Raise(context, () => OnError, code, string.Join(" ", args.GetRange(1, args.Count - 1).ToArray()));
 					break;
 			}
 		}
@@ -127,14 +128,18 @@ namespace Sharkbite.Irc
 			return index < args.Count ? args[index] : "";
 		}
 
-		private static void Raise(SynchronizationContext context, Delegate handlers, params object[] args)
+		private static void Raise(SynchronizationContext context, Func<Delegate> handlers, params object[] args)
 		{
-			if (handlers == null)
-				return;
 			if (context == null)
-				handlers.DynamicInvoke(args);
+				Invoke(handlers(), args);
 			else
-				context.Post(delegate { handlers.DynamicInvoke(args); }, null);
+				context.Post(delegate { Invoke(handlers(), args); }, null);
+		}
+
+		private static void Invoke(Delegate handlers, object[] args)
+		{
+			if (handlers != null)
+				handlers.DynamicInvoke(args);
 		}
 	}
 }
