@@ -9,21 +9,23 @@ namespace IRCil.Tests
 	public class LoginTests
 	{
 		[Fact]
-		public void LoginRefusesAnEmptyNickThenOpensTheEntryRoomAndCancelEnds()
+		public void LoginRefusesAnEmptyNickAndABadPortThenOpensTheEntryRoomAndCancelEnds()
 		{
 			Ui.Run(() =>
 			{
 				string nick = Ui.NewNick();
+				string[] nicks = {"", nick, nick};
+				string[] ports = {Ui.Port.ToString(), "70000", Ui.Port.ToString()};
 				int tries = 0;
+				frmLogin shown = null;
 				Ui.Login = login =>
 				{
-					Ui.Type(login, "txtServer", "127.0.0.1");
-					Ui.Type(login, "txtPort", Ui.Port.ToString());
-					Ui.Type(login, "txtNick", tries++ == 0 ? "" : nick);
-					Ui.Click(login, "btnOk");
+					shown = login;
+					Ui.LogIn(login, ports[tries], nicks[tries++]);
 				};
 				Assert.True((bool)Ui.Call(typeof(frmMain), "LoginChatHandler"));
-				Assert.Equal(new[] {"login", "שים/י לב", "login"}, Ui.Boxes);
+				Assert.Equal(new[] {"login", "שים/י לב", "login", "שים/י לב", "login"}, Ui.Boxes);
+				Assert.True(shown.IsDisposed);
 				frmMain main = (frmMain)Ui.OpenForms[Ui.OpenForms.Count - 1];
 				Ui.WaitFor(() => main.Visible && Ui.Users(main).Contains(nick), "main window in כניסה");
 				Assert.Contains("כינוי: " + nick, main.Text);

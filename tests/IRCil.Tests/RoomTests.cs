@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Sharkbite.Irc;
 using Xunit;
 using ZaltaRio.IRCil.Engine;
 using ZaltaRio.IRCil.Gui;
@@ -40,9 +41,11 @@ namespace IRCil.Tests
 					frmMain form = Ui.OpenRoom("lista");
 					Assert.Equal("lista", Ui.Field<TextBox>(form, "txtCurrRoom").Text);
 					int ends = 0;
-					ChatManager.Instance.IRCEvents.OnList += (channel, count, topic, last) => ends += last ? 1 : 0;
+					ListEventHandler counter = (channel, count, topic, last) => ends += last ? 1 : 0;
+					ChatManager.Instance.IRCEvents.OnList += counter;
 					ChatManager.Instance.RefreshAllFromServer();
 					Ui.WaitFor(() => ends == 1, "a second list");
+					ChatManager.Instance.IRCEvents.OnList -= counter;
 					ListViewItem row = Rooms(form, "lista").Single();
 					Assert.Equal("first topic", row.SubItems[0].Text);
 					Assert.Equal("1", row.SubItems[1].Text);
@@ -197,7 +200,7 @@ namespace IRCil.Tests
 		}
 
 		[Fact]
-		public void WhoIsWritesTheAnswerOrTheServersError()
+		public void WhoIsWritesTheAnswerOrTheServersErrorAlsoAfterAnotherWindowClosed()
 		{
 			Ui.Run(() =>
 			{
@@ -211,9 +214,11 @@ namespace IRCil.Tests
 					Assert.Contains("Nick: " + peer.Nick, Ui.RoomText(form));
 					Assert.Contains("Real Name: Peer " + peer.Nick, Ui.RoomText(form));
 					Assert.Contains("Server: irc.localhost", Ui.RoomText(form));
+					frmMain second = Ui.OpenRoom("whob");
+					form.Close();
 					ChatManager.Instance.WhoIS("nobody9");
-					Ui.WaitForText(form, "שגיאה: ");
-					Assert.Contains("nobody9", Ui.RoomText(form));
+					Ui.WaitForText(second, "שגיאה: ");
+					Assert.Contains("nobody9", Ui.RoomText(second));
 				}
 			});
 		}
@@ -254,13 +259,12 @@ namespace IRCil.Tests
 		}
 
 		[Fact]
-		public void ChangeNickShowsInTitleOnceConfirmedAndATakenNickShowsErrorAndLogin()
+		public void ChangeNickShowsInTitleOnceConfirmedAndATakenNickShowsErrorAndLoginAgain()
 		{
 			Ui.Run(() =>
 			{
 				using (Peer peer = new Peer())
 				{
-					frmMain anchor = Ui.OpenRoom("nickb");
 					frmMain form = Ui.OpenRoom("nicka");
 					string nick = Ui.NewNick("n");
 					Ui.Type(form, "txtNewNick", nick);
@@ -269,12 +273,15 @@ namespace IRCil.Tests
 					Assert.Equal(nick, Me);
 					Ui.WaitFor(() => Ui.Users(form).Contains(nick), "new nick listed");
 
+					string again = Ui.NewNick();
+					Ui.Login = login => Ui.LogIn(login, Ui.Port.ToString(), again);
 					Ui.Type(form, "txtNewNick", peer.Nick);
 					Ui.Click(form, "btnChangeNick");
 					Ui.WaitFor(() => form.IsDisposed, "the window given up");
 					Assert.Equal(new[] {"שגיאה", "login"}, Ui.Boxes);
-					Assert.Equal(nick, Me);
-					Assert.True(Ui.OpenForms.Contains(anchor));
+					frmMain relogged = (frmMain)Ui.OpenForms[Ui.OpenForms.Count - 1];
+					Ui.WaitFor(() => relogged.Visible && Ui.Users(relogged).Contains(again), "the new room window");
+					Assert.Equal(again, Me);
 				}
 			});
 		}

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
-using Sharkbite.Irc;
 using Xunit;
 using ZaltaRio.IRCil.Engine;
 using ZaltaRio.IRCil.Gui;
@@ -32,6 +31,8 @@ namespace IRCil.Tests
 		/// <summary>What to do with a login window; null closes it (cancel).</summary>
 		public static Action<frmLogin> Login;
 		static bool sInLogin;
+		/// <summary>An exception a handler let out of the message loop.</summary>
+		static Exception sUnhandled;
 
 		public static int Port
 		{
@@ -42,7 +43,8 @@ namespace IRCil.Tests
 		{
 			Thread thread = new Thread(delegate()
 			{
-				Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+				// Mono shows a dialog for an exception a handler lets out: the test fails instead.
+				Application.ThreadException += (sender, e) => sUnhandled = e.Exception;
 				SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 				timer.Interval = 50;
@@ -56,6 +58,10 @@ namespace IRCil.Tests
 			thread.Start();
 		}
 
+		/// <summary>
+		/// Runs a test body, then disposes the room windows it left open (which drops their
+		/// handlers), so that later tests see only their own windows.
+		/// </summary>
 		public static void Run(Action body)
 		{
 			ExceptionDispatchInfo failure = null;
@@ -72,6 +78,11 @@ namespace IRCil.Tests
 				{
 					failure = ExceptionDispatchInfo.Capture(ex is TargetInvocationException ? ex.InnerException : ex);
 				}
+				if (failure == null && sUnhandled != null)
+					failure = ExceptionDispatchInfo.Capture(sUnhandled);
+				sUnhandled = null;
+				foreach (frmMain form in OpenForms.ToArray())
+					form.Dispose();
 				done.Set();
 			});
 			done.Wait();
@@ -96,10 +107,8 @@ namespace IRCil.Tests
 			{
 				if (form.GetType().Name.Contains("MessageBox"))
 				{
-					// Disposed here: Mono's finalizer of a message box whose owner has gone fails.
 					Boxes.Add(form.Text);
 					form.Close();
-					form.Dispose();
 				}
 				else if (form is frmLogin && form.Visible && !sInLogin)
 				{
@@ -109,11 +118,17 @@ namespace IRCil.Tests
 					sInLogin = true;
 					form.BeginInvoke((MethodInvoker)delegate
 					{
-						if (Login == null)
-							form.Close();
-						else
-							Login((frmLogin)form);
-						sInLogin = false;
+						try
+						{
+							if (Login == null)
+								form.Close();
+							else
+								Login((frmLogin)form);
+						}
+						finally
+						{
+							sInLogin = false;
+						}
 					});
 				}
 			}
@@ -134,15 +149,11 @@ namespace IRCil.Tests
 		}
 
 		/// <summary>
-		/// A room window as the program opens one, once it shows with its own nick listed. The
-		/// handlers of earlier tests' windows are dropped first.
+		/// A room window as the program opens one, once it shows with its own nick listed.
 		/// </summary>
 		public static frmMain OpenRoom(string room)
 		{
 			EnsureConnected();
-			foreach (FieldInfo field in typeof(Listener).GetFields(All))
-				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
-					field.SetValue(ChatManager.Instance.IRCEvents, null);
 			frmMain form = new frmMain(room);
 			form.Show();
 			WaitFor(() => form.Visible && Users(form).Contains(ChatManager.Instance.CurrentNick), "room window " + room);
@@ -169,6 +180,15 @@ namespace IRCil.Tests
 		public static void Type(Form form, string textBox, string text)
 		{
 			Field<TextBox>(form, textBox).Text = text;
+		}
+
+		/// <summary>Answers a login window with the local server, the port and the nick.</summary>
+		public static void LogIn(frmLogin login, string port, string nick)
+		{
+			Type(login, "txtServer", "127.0.0.1");
+			Type(login, "txtPort", port);
+			Type(login, "txtNick", nick);
+			Click(login, "btnOk");
 		}
 
 		public static void PressEnter(Form form)
