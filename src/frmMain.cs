@@ -820,6 +820,12 @@ namespace ZaltaRio.IRCil.Gui
 					this.richTextRoom.AppendText(DateTime.Now + " המשתמש: " + oldName + " שינה את כינויו ל:" + newName + Environment.NewLine);
 					this.richTextRoom.SelectionColor = Color.Black;
 				}
+				// The user's entry in this room's list follows the new nick.
+				int index = this.lstUsers.Items.IndexOf(oldName);
+				if (index >= 0)
+				{
+					this.lstUsers.Items[index] = newName;
+				}
 				// The title is refreshed only when the new nick equals CurrentNick, that is, when
 				// the change is the user's own.
 				if (newNick == ChatManager.Instance.CurrentNick)

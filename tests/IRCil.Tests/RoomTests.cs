@@ -68,10 +68,13 @@ namespace IRCil.Tests
 					second.Send("PART #usersa :later");
 					Ui.WaitFor(() => !Ui.Users(form).Contains(second.Nick), "part removed");
 					Ui.WaitForText(form, "עזב/ה את החדר usersa : " + second.Nick);
+					string renamed = Ui.NewNick("p");
+					first.Send("NICK " + renamed);
+					Ui.WaitFor(() => Ui.Users(form).Contains(renamed) && !Ui.Users(form).Contains(first.Nick), "nick change followed");
 					second.Dispose();
 					first.Dispose();
-					Ui.WaitFor(() => !Ui.Users(form).Contains(first.Nick), "quit removed");
-					Ui.WaitForText(form, "המשתמש: " + first.Nick + " עזב את הצ'ט.");
+					Ui.WaitFor(() => !Ui.Users(form).Contains(renamed), "quit removed");
+					Ui.WaitForText(form, "המשתמש: " + renamed + " עזב את הצ'ט.");
 					Assert.Equal(new[] {Me}, Ui.Users(form));
 				}
 			});
