@@ -596,8 +596,9 @@ namespace ZaltaRio.IRCil.Gui
 					}
 				}
 			}
-			catch 
+			catch (Exception ex)
 			{
+				Console.WriteLine(ex.ToString());
 			}
 		}
 
@@ -636,8 +637,9 @@ namespace ZaltaRio.IRCil.Gui
 					}
 				}
 			}
-			catch 
+			catch (Exception ex)
 			{
+				Console.WriteLine(ex.ToString());
 			}
 		}
 

@@ -219,7 +219,7 @@ namespace ZaltaRio.IRCil.Gui
 		#region PrivateChat Handler
 		/// <summary>
 		/// Every open window gets every private message, so each one keeps only those from its own
-		/// nick. Any exception drops the message without a trace.
+		/// nick. An exception drops the message and is written to the console.
 		/// </summary>
 		private void PrivateHandler(UserInfo info, string msg)
 		{
@@ -264,8 +264,9 @@ namespace ZaltaRio.IRCil.Gui
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Console.WriteLine(ex.ToString());
 			}
 		}
 		#endregion
