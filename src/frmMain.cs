@@ -67,6 +67,10 @@ namespace ZaltaRio.IRCil.Gui
 		/// </summary>
 		private bool mRequestingNick = false;
 		/// <summary>
+		/// Replies to earlier ISON requests, other windows', that come before this window's own.
+		/// </summary>
+		private int mIsOnRepliesAhead = 0;
+		/// <summary>
 		/// An array list of all connected channels
 		/// </summary>
 		private System.Collections.ArrayList mChannels = new ArrayList();
@@ -870,9 +874,14 @@ namespace ZaltaRio.IRCil.Gui
 		{
 			try
 			{
-				// Only a reply to this window's own request is shown. An empty nick means the
-				// server reported no match. The flag is cleared either way, so only the first
-				// reply is used.
+				// Only a reply to this window's own request is shown: the server answers in the
+				// order asked, so replies to earlier requests are skipped. An empty nick means the
+				// server reported no match.
+				if (this.mIsOnRepliesAhead > 0)
+				{
+					this.mIsOnRepliesAhead--;
+					return;
+				}
 				if (this.mRequestingNick == true)
 				{
 					if (nick == string.Empty)
@@ -1202,7 +1211,7 @@ namespace ZaltaRio.IRCil.Gui
 		{
 			if (this.txtIsOn.Text.Length > 0)
 			{
-				ChatManager.Instance.IsNickOn(this.txtIsOn.Text);
+				this.mIsOnRepliesAhead = ChatManager.Instance.IsNickOn(this.txtIsOn.Text);
 				// The flag is set after sending. A reply that arrives before this line runs would
 				// be ignored.
 				this.mRequestingNick = true;

@@ -276,12 +276,24 @@ namespace ZaltaRio.IRCil.Gui
 		#region Members
 		private string mOtherNick;
 		private bool mRequestingNick = false;
+		/// <summary>
+		/// Replies to earlier ISON requests, other windows', that come before this window's own.
+		/// </summary>
+		private int mIsOnRepliesAhead = 0;
 		#endregion
 
 		private void IsOnHandler(string nick)
 		{
 			try
 			{
+				// The server answers in the order asked: replies to earlier requests are not this
+				// window's.
+				if (mIsOnRepliesAhead > 0)
+				{
+					mIsOnRepliesAhead--;
+					return;
+				}
+
 				// An empty ISON reply means the nick is offline. After that the timer stops, so it
 				// is reported once and never checked again.
 				if (nick==String.Empty && mRequestingNick)
@@ -290,8 +302,7 @@ namespace ZaltaRio.IRCil.Gui
 					timerIsOnCheck.Enabled = false;
 				}
 
-				// Cleared on any reply, so only a reply after this window's own request can report
-				// the nick gone.
+				// Cleared on this window's own reply, so only that reply can report the nick gone.
 				mRequestingNick = false;
 			}
 			catch
@@ -304,7 +315,7 @@ namespace ZaltaRio.IRCil.Gui
 		/// </summary>
 		private void timerIsOnCheck_Tick(object sender, System.EventArgs e)
 		{
-			ChatManager.Instance.IsNickOn(mOtherNick);
+			mIsOnRepliesAhead = ChatManager.Instance.IsNickOn(mOtherNick);
 			mRequestingNick = true;
 		}
 		#endregion

@@ -14,9 +14,15 @@ namespace ZaltaRio.IRCil.Engine
 		private string mServer;
 		private int mPort;
 		private string mNick;
+		/// <summary>
+		/// ISON requests sent on this connection and not yet answered; the server answers them in
+		/// the order they were sent.
+		/// </summary>
+		private int mIsOnPending;
 
 		private ChatManager()
 		{
+			mConnection.Listener.OnIson += new IsonEventHandler(this.IsOnAnswered);
 		}
 
 		public static ChatManager Instance
@@ -84,6 +90,7 @@ namespace ZaltaRio.IRCil.Engine
 			mServer = server;
 			mPort = port;
 			mNick = nick;
+			mIsOnPending = 0;
 			try
 			{
 				mConnection.Connect(server, port, nick);
@@ -148,9 +155,19 @@ namespace ZaltaRio.IRCil.Engine
 			mConnection.Topic(mAdaptor.EncodeChannel(room), topic);
 		}
 
-		public void IsNickOn(string nick)
+		/// <summary>
+		/// Asks whether the nick is on. Returns how many replies to earlier requests come before
+		/// this one's.
+		/// </summary>
+		public int IsNickOn(string nick)
 		{
 			mConnection.Ison(nick);
+			return mIsOnPending++;
+		}
+
+		private void IsOnAnswered(string nicks)
+		{
+			mIsOnPending--;
 		}
 
 		public void ChangeNick(string nick)

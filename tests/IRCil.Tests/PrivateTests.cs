@@ -55,11 +55,14 @@ namespace IRCil.Tests
 			Ui.Run(() =>
 			{
 				Peer peer = new Peer("pwina");
+				Peer staying = new Peer();
 				frmMain form = Ui.OpenRoom("pwina");
 				string me = ChatManager.Instance.CurrentNick;
 				peer.Send("PRIVMSG " + me + " :open up");
-				Ui.WaitFor(() => WindowsFor(peer.Nick).Length == 1, "the private window");
+				staying.Send("PRIVMSG " + me + " :me too");
+				Ui.WaitFor(() => WindowsFor(peer.Nick).Length == 1 && WindowsFor(staying.Nick).Length == 1, "the private windows");
 				frmPrivateChat window = WindowsFor(peer.Nick)[0];
+				frmPrivateChat stayingWindow = WindowsFor(staying.Nick)[0];
 				Ui.Type(window, "txtSay", "by button");
 				Ui.Click(window, "btnSayPrivate");
 				peer.WaitFor("PRIVMSG " + peer.Nick + " :by button");
@@ -77,9 +80,16 @@ namespace IRCil.Tests
 				peer.Dispose();
 				Ui.WaitForText(form, "המשתמש: " + peer.Nick + " עזב את הצ'ט.");
 				Ui.Call(window, "timerIsOnCheck_Tick", window, EventArgs.Empty);
+				// The other window asks before this window's empty reply comes: each takes its own.
+				Ui.Call(stayingWindow, "timerIsOnCheck_Tick", stayingWindow, EventArgs.Empty);
 				Ui.WaitFor(() => PrivateText(window).Contains("המשתמש לא נמצא בצ'ט."), "the gone line");
 				Assert.False(Ui.Field<Timer>(window, "timerIsOnCheck").Enabled);
 				Assert.Single(PrivateText(window).Split('\n').Where(line => line.Contains("לא נמצא")));
+				Ui.WaitFor(() => !Ui.Field<bool>(stayingWindow, "mRequestingNick"), "the staying nick's reply");
+				Assert.DoesNotContain("לא נמצא", PrivateText(stayingWindow));
+				Assert.True(Ui.Field<Timer>(stayingWindow, "timerIsOnCheck").Enabled);
+				staying.Dispose();
+				stayingWindow.Close();
 				window.Close();
 			});
 		}

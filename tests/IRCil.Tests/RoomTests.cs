@@ -251,8 +251,11 @@ namespace IRCil.Tests
 				{
 					frmMain form = Ui.OpenRoom("isona");
 					Ui.Type(form, "txtIsOn", peer.Nick);
+					// Another window's request for a nick that is not on is answered first.
+					ChatManager.Instance.IsNickOn("nobody7");
 					Ui.Click(form, "btnIsOn");
 					Ui.WaitForText(form, "המשתמש: " + peer.Nick + " נמצא בצ'ט");
+					Assert.DoesNotContain("לא נמצא", Ui.RoomText(form));
 					Assert.Equal("", Ui.Field<TextBox>(form, "txtIsOn").Text);
 					Ui.Type(form, "txtIsOn", "nobody8");
 					Ui.Click(form, "btnIsOn");
