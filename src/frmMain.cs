@@ -712,15 +712,13 @@ namespace ZaltaRio.IRCil.Gui
 					ArrayList strAr = new ArrayList();
 					foreach (string s in nicks)
 					{
-						string sCopy;
 						// strAr removes duplicates inside one reply and lstUsers removes those
 						// already shown, so repeated Names replies never list a nick twice.
 						if (!strAr.Contains(ChatManager.Instance.CurrentAdaptor.DecodeNick(s)))
 						{
 							if (!lstUsers.Items.Contains(ChatManager.Instance.CurrentAdaptor.DecodeNick(s)))
 							{
-								sCopy = ChatManager.Instance.CurrentAdaptor.DecodeNick(s);
-								strAr.Add(sCopy);
+								strAr.Add(ChatManager.Instance.CurrentAdaptor.DecodeNick(s));
 							}
 						}
 					}
