@@ -342,7 +342,7 @@ namespace ZaltaRio.IRCil.Gui
 		private void txtSay_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
 			// Enter sends, as the button does. Handled keeps the key out of the TextBox.
-			if(e.KeyChar == 13)
+			if(e.KeyChar == (char)Keys.Enter)
 			{
 				e.Handled=true;
 				CheckConnection();
@@ -371,7 +371,7 @@ namespace ZaltaRio.IRCil.Gui
 		private void richTextPrivate_TextChanged(object sender, System.EventArgs e)
 		{
 			int iMin = 0, iMax = 0;
-			Win32Api.GetScrollRange(richTextPrivate.Handle, 1, out iMin, out iMax);  
+			Win32Api.GetScrollRange(richTextPrivate.Handle, (int)ScrollBarType.Vertical, out iMin, out iMax);  
 			Win32Api.SendMessage(richTextPrivate.Handle, 1246, 0, new POINT(0,iMax-richTextPrivate.Height));
 		}
 
